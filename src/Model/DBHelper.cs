@@ -10,11 +10,7 @@ namespace Meltevio.PRIDANIA.Model
     {
         public static List<CartPassedDTO> GetCartsPassedForSending(int count, Session session)
         {
-            return session.Query<CartPassed>()
-                .Where(x => !x.Uploaded)
-                .Take(count)
-                .Select(x => new CartPassedDTO { RFIDTag = x.RFIDTag, DatePassed = x.DatePassed, Result = x.Result, Uid = x.Uid })
-                .ToList();
+            return session.Query<CartPassed>().Where(x => !x.Uploaded).Take(count).Select(x => new CartPassedDTO { RFIDTag = x.RFIDTag, DatePassed = x.DatePassed, Result = x.Result, Uid = x.Uid }).ToList();
         }
 
         public static void MarkCartsPassedAsSent(List<CartPassedDTO> list, Session session)

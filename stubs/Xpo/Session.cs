@@ -1,4 +1,4 @@
-// Stand-in for DevExpress XPO's Session: a SQLite table per persistent class, in the data source file.
+// Stand-in for DevExpress XPO's Session: a SQLite table per persistent class.
 using Mono.Data.Sqlite;
 using System;
 using System.Collections.Generic;
@@ -22,11 +22,9 @@ namespace DevExpress.Xpo
                 while (reader.Read())
                 {
                     var row = (T)Activator.CreateInstance(typeof(T), this);
-                    row.Oid = Convert.ToInt32(reader["Oid"]);
                     foreach (var property in Columns(typeof(T)))
                     {
-                        object value = reader[property.Name];
-                        property.SetValue(row, value is DBNull ? null : Convert.ChangeType(value, property.PropertyType));
+                        property.SetValue(row, Convert.ChangeType(reader[property.Name], property.PropertyType));
                     }
                     rows.Add(row);
                 }
@@ -36,34 +34,31 @@ namespace DevExpress.Xpo
 
         internal void Save(XPObject item)
         {
-            var columns = Columns(item.GetType()).ToList();
+            Type type = item.GetType();
+            var columns = Columns(type);
             string names = string.Join(", ", columns.Select(property => property.Name));
-            string sql = "INSERT OR REPLACE INTO " + item.GetType().Name + " (Oid, " + names + ") VALUES (@Oid, @" + names.Replace(", ", ", @") + "); SELECT last_insert_rowid()";
-            using (var connection = Open(item.GetType()))
-            using (var command = new SqliteCommand(sql, connection))
+            using (var connection = Open(type))
+            using (var command = new SqliteCommand("INSERT OR REPLACE INTO " + type.Name + " (" + names + ") VALUES (@" + names.Replace(", ", ", @") + "); SELECT last_insert_rowid()", connection))
             {
-                // A new row's Oid is 0; NULL makes SQLite give it the next key.
-                command.Parameters.AddWithValue("@Oid", item.Oid == 0 ? null : (object)item.Oid);
-                foreach (var property in columns)
-                {
-                    command.Parameters.AddWithValue("@" + property.Name, property.GetValue(item));
-                }
+                columns.ForEach(property => command.Parameters.AddWithValue("@" + property.Name, property.GetValue(item)));
+                // A new row's Oid is 0: NULL makes SQLite give it the next key.
+                command.Parameters["@Oid"].Value = item.Oid == 0 ? null : (object)item.Oid;
                 item.Oid = Convert.ToInt32(command.ExecuteScalar());
             }
         }
 
-        private static IEnumerable<PropertyInfo> Columns(Type type)
+        // Oid and the public settable properties.
+        private static List<PropertyInfo> Columns(Type type)
         {
-            return type.GetProperties().Where(property => property.GetSetMethod() != null);
+            return type.GetProperties().Where(property => property.CanWrite).ToList();
         }
 
-        // Creates the class's table when it is missing.
         private SqliteConnection Open(Type type)
         {
             var connection = new SqliteConnection("Data Source=" + new DbConnectionStringBuilder { ConnectionString = ConnectionString }["data source"]);
             connection.Open();
-            string columns = string.Concat(Columns(type).Select(property => ", " + property.Name + (property.PropertyType == typeof(DateTime) ? " DATETIME" : "")));
-            using (var command = new SqliteCommand("CREATE TABLE IF NOT EXISTS " + type.Name + " (Oid INTEGER PRIMARY KEY" + columns + ")", connection))
+            string columns = string.Join(", ", Columns(type).Select(property => property.Name == "Oid" ? "Oid INTEGER PRIMARY KEY" : property.Name));
+            using (var command = new SqliteCommand("CREATE TABLE IF NOT EXISTS " + type.Name + " (" + columns + ")", connection))
             {
                 command.ExecuteNonQuery();
             }

@@ -1,4 +1,4 @@
-// Stand-in for DevExpress XPO's XPObject: a persistent row with an integer key, saved by its Session.
+// Stand-in for DevExpress XPO's XPObject.
 namespace DevExpress.Xpo
 {
     public class XPObject
