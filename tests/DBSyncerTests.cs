@@ -1,60 +1,68 @@
+using CentralServer;
 using DevExpress.Xpo;
 using Meltevio.PRIDANIA.Model;
-using Meltevio.PRIDANIA.Model.Client.DTO;
 using Meltevio.PRIDANIA.Model.Client.local;
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.NetworkInformation;
+using System.Threading;
 using Xunit;
 
 namespace Meltevio.KR.DbConnector.Tests
 {
-    // One class: every test shares the one data file that DBSyncer names.
+    // One class, as the tests share DBSyncer's data file.
     public class DBSyncerTests
     {
-        private const string DataFile = "C:\\Meltevio\\KR\\DB\\local.sdf";
-
-        private static readonly Session Local = new Session { ConnectionString = "data source=" + DataFile };
+        private static readonly Session Local = new Session { ConnectionString = "data source=C:\\Meltevio\\KR\\DB\\local.sdf" };
 
         static DBSyncerTests()
         {
-            File.Delete(DataFile);
+            File.Delete("C:\\Meltevio\\KR\\DB\\local.sdf");
+            File.WriteAllText("carts.csv", "1;F;import-1;2026-01-02\n2;F;import-2;2026-03-04");
+            // Off the test's thread, where Mono's ServiceHost.Open would leave a transaction.
+            new Thread(() => ServerTransportService.Main(new[] { "8733", "carts.csv" })) { IsBackground = true }.Start();
+            WaitFor(() => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(x => x.Port == 8733));
         }
 
         [Fact]
-        public void PassagesAreSelectedOldestFirstUntilMarkedSent()
+        public void ImportedCartsAreLookedUpByTheirLastRow()
         {
-            string tag = Guid.NewGuid().ToString();
-            DBSyncer.WriteCarPassedToLocalDB(tag, "gate", "1");
-            DBSyncer.WriteCarPassedToLocalDB(tag, "gate", "2");
-            DBSyncer.WriteCarPassedToLocalDB(tag, "gate", "3");
-            var uids = Uids(tag);
+            new KRCart(Local) { RFIDTag = "import-2", DateLastTested = new DateTime(2026, 5, 6) }.Save();
+            new Thread(DBSyncer.GetCartsFromCentralDB) { IsBackground = true }.Start();
+            WaitFor(() => Local.Query<LocalSettings>().Any(x => x.LastImportedCart > 0));
 
-            var sending = DBHelper.GetCartsPassedForSending(2, Local);
-            Assert.Equal(new[] { tag + " 1 " + uids[0], tag + " 2 " + uids[1] }, sending.Select(Describe));
-            DBHelper.MarkCartsPassedAsSent(sending, Local);
-            Assert.Equal(new[] { tag + " 3 " + uids[2] }, DBHelper.GetCartsPassedForSending(2, Local).Select(Describe));
-        }
-
-        [Fact]
-        public void LastCheckedDateIsTheNewestRowsOrNullForAnUnknownTag()
-        {
-            string tag = Guid.NewGuid().ToString();
-            new KRCart(Local) { RFIDTag = tag, DateLastTested = new DateTime(2026, 1, 2) }.Save();
-            new KRCart(Local) { RFIDTag = tag, DateLastTested = new DateTime(2026, 3, 4, 5, 6, 7) }.Save();
-
-            Assert.Equal(new DateTime(2026, 3, 4, 5, 6, 7), DBSyncer.GetLastCheckedDate(tag));
+            Assert.Equal(2, Local.Query<LocalSettings>().Single().LastImportedCart);
+            Assert.Equal(new DateTime(2026, 1, 2), DBSyncer.GetLastCheckedDate("import-1"));
+            Assert.Equal(new DateTime(2026, 3, 4), DBSyncer.GetLastCheckedDate("import-2"));
             Assert.Null(DBSyncer.GetLastCheckedDate("unknown"));
         }
 
-        private static string[] Uids(string tag)
+        [Fact]
+        public void RecordedPassagesArePushedOldestFirstAndMarkedSent()
         {
-            return Local.Query<CartPassed>().Where(x => x.RFIDTag == tag).Select(x => x.Uid).ToArray();
+            DBSyncer.WriteCarPassedToLocalDB("push", "gate", "1");
+            DBSyncer.WriteCarPassedToLocalDB("push", "gate", "2");
+            string[] passages = Local.Query<CartPassed>().Select((x, i) => x.RFIDTag + (i + 1) + x.Uid).ToArray();
+            Assert.Equal(passages.Take(1), Unsent(1));
+
+            new Thread(DBSyncer.PushPassedCartsCentralDB) { IsBackground = true }.Start();
+            WaitFor(() => Unsent(20).Length == 0);
+            Assert.Equal(passages, ServerTransportService.Received.Select(x => x.RFIDTag + x.Result + x.Uid));
+            Assert.Empty(Unsent(20));
         }
 
-        private static string Describe(CartPassedDTO cartPassed)
+        private static string[] Unsent(int count)
         {
-            return cartPassed.RFIDTag + " " + cartPassed.Result + " " + cartPassed.Uid;
+            return DBHelper.GetCartsPassedForSending(count, Local).Select(x => x.RFIDTag + x.Result + x.Uid).ToArray();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+            {
+                Thread.Sleep(100);
+            }
         }
     }
 }
