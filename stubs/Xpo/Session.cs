@@ -15,6 +15,7 @@ namespace DevExpress.Xpo
         public IQueryable<T> Query<T>() where T : XPObject
         {
             var rows = new List<T>();
+            var columns = Columns(typeof(T));
             using (var connection = Open(typeof(T)))
             using (var command = new SqliteCommand("SELECT * FROM " + typeof(T).Name + " ORDER BY Oid", connection))
             using (var reader = command.ExecuteReader())
@@ -22,7 +23,7 @@ namespace DevExpress.Xpo
                 while (reader.Read())
                 {
                     var row = (T)Activator.CreateInstance(typeof(T), this);
-                    foreach (var property in Columns(typeof(T)))
+                    foreach (var property in columns)
                     {
                         property.SetValue(row, Convert.ChangeType(reader[property.Name], property.PropertyType));
                     }
