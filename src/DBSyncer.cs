@@ -31,7 +31,7 @@ namespace Meltevio.KR.DbConnector
                     binding.CloseTimeout = new TimeSpan(0, 0, 25);
                     binding.SendTimeout = new TimeSpan(0, 0, 25);
 
-                    Session instance = new DevExpress.Xpo.Session();
+                    using Session instance = new DevExpress.Xpo.Session();
                     instance.ConnectionString = ConfigurationManager.AppSettings["ConnectionString"];
 
                     // The first run creates the settings row with watermark 0 so the first request
@@ -100,7 +100,7 @@ namespace Meltevio.KR.DbConnector
                     binding.CloseTimeout = new TimeSpan(0, 0, 25);
                     binding.SendTimeout = new TimeSpan(0, 0, 25);
 
-                    Session instance = new DevExpress.Xpo.Session();
+                    using Session instance = new DevExpress.Xpo.Session();
                     instance.ConnectionString = "XpoProvider=MSSqlServerCE;data source=C:\\Meltevio\\KR\\DB\\local.sdf;";
 
                     // At most 20 passage records go per request; a null or empty list skips the
@@ -112,7 +112,7 @@ namespace Meltevio.KR.DbConnector
                         {
                             EndpointAddress address = new EndpointAddress("http://" + ConfigurationManager.AppSettings["ServerAddress"] + ":" + ConfigurationManager.AppSettings["ServerPort"]);
                             IServerTransportService serverService = ChannelFactory<IServerTransportService>.CreateChannel(binding, address);
-
+        
                             bool result = serverService.PushCartsPassed(list, "gateName");
                             Thread.Sleep(1000);
                             if (result)
@@ -136,7 +136,7 @@ namespace Meltevio.KR.DbConnector
 
         public static DateTime? GetLastCheckedDate(string RFIDTag)
         {
-            Session instance = new DevExpress.Xpo.Session();
+            using Session instance = new DevExpress.Xpo.Session();
             instance.ConnectionString = "XpoProvider=MSSqlServerCE;data source=C:\\Meltevio\\KR\\DB\\local.sdf;";
 
             // Several local rows can share a tag, and the last match is taken as the newest test;
@@ -154,7 +154,7 @@ namespace Meltevio.KR.DbConnector
 
         public static void WriteCarPassedToLocalDB(string rfidTag, string gateName, string result)
         {
-            Session instance = new DevExpress.Xpo.Session();
+            using Session instance = new DevExpress.Xpo.Session();
             instance.ConnectionString = "XpoProvider=MSSqlServerCE;data source=C:\\Meltevio\\KR\\DB\\local.sdf;";
 
             var cartPassed = new Meltevio.PRIDANIA.Model.Client.local.CartPassed(instance)

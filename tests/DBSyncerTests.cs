@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Meltevio.KR.DbConnector.Tests
 {
-    // One class, as the tests share DBSyncer's data file.
+    // One class: the tests share DBSyncer's data file.
     public class DBSyncerTests
     {
         private static readonly Session Local = new Session { ConnectionString = "data source=C:\\Meltevio\\KR\\DB\\local.sdf" };

@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace DevExpress.Xpo
 {
-    public class Session
+    public class Session : System.ComponentModel.Component
     {
         public string ConnectionString { get; set; }
 
@@ -37,18 +37,17 @@ namespace DevExpress.Xpo
         {
             Type type = item.GetType();
             var columns = Columns(type);
-            string names = string.Join(", ", columns.Select(property => property.Name));
+            string names = string.Join(",", columns.Select(property => property.Name));
             using (var connection = Open(type))
-            using (var command = new SqliteCommand("INSERT OR REPLACE INTO " + type.Name + " (" + names + ") VALUES (@" + names.Replace(", ", ", @") + "); SELECT last_insert_rowid()", connection))
+            using (var command = new SqliteCommand("INSERT OR REPLACE INTO " + type.Name + " (" + names + ") VALUES (@" + names.Replace(",", ",@") + "); SELECT last_insert_rowid()", connection))
             {
                 columns.ForEach(property => command.Parameters.AddWithValue("@" + property.Name, property.GetValue(item)));
-                // A new row's Oid is 0: NULL makes SQLite give it the next key.
+                // A new row's Oid is 0; SQLite gives NULL the next key.
                 command.Parameters["@Oid"].Value = item.Oid == 0 ? null : (object)item.Oid;
                 item.Oid = Convert.ToInt32(command.ExecuteScalar());
             }
         }
 
-        // Oid and the public settable properties.
         private static List<PropertyInfo> Columns(Type type)
         {
             return type.GetProperties().Where(property => property.CanWrite).ToList();
@@ -58,7 +57,7 @@ namespace DevExpress.Xpo
         {
             var connection = new SqliteConnection("Data Source=" + new DbConnectionStringBuilder { ConnectionString = ConnectionString }["data source"]);
             connection.Open();
-            string columns = string.Join(", ", Columns(type).Select(property => property.Name == "Oid" ? "Oid INTEGER PRIMARY KEY" : property.Name));
+            string columns = string.Join(",", Columns(type).Select(property => property.Name == "Oid" ? "Oid INTEGER PRIMARY KEY" : property.Name));
             using (var command = new SqliteCommand("CREATE TABLE IF NOT EXISTS " + type.Name + " (" + columns + ")", connection))
             {
                 command.ExecuteNonQuery();
