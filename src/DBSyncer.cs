@@ -49,6 +49,7 @@ namespace Meltevio.KR.DbConnector
 
                     EndpointAddress address = new EndpointAddress("http://" + ConfigurationManager.AppSettings["ServerAddress"] + ":" + ConfigurationManager.AppSettings["ServerPort"]);
                     IServerTransportService serverService = ChannelFactory<IServerTransportService>.CreateChannel(binding, address);
+                    using var channel = (IClientChannel)serverService;
 
                     // Carts are saved one by one before the watermark moves, so a failure partway
                     // leaves saved carts that the next pass fetches again, giving duplicate local
@@ -112,7 +113,8 @@ namespace Meltevio.KR.DbConnector
                         {
                             EndpointAddress address = new EndpointAddress("http://" + ConfigurationManager.AppSettings["ServerAddress"] + ":" + ConfigurationManager.AppSettings["ServerPort"]);
                             IServerTransportService serverService = ChannelFactory<IServerTransportService>.CreateChannel(binding, address);
-        
+                            using var channel = (IClientChannel)serverService;
+
                             bool result = serverService.PushCartsPassed(list, "gateName");
                             Thread.Sleep(1000);
                             if (result)
