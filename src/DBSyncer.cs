@@ -143,7 +143,7 @@ namespace Meltevio.KR.DbConnector
 
             // Several local rows can share a tag, and the last match is taken as the newest test;
             // an unknown tag gives null rather than an error.
-            var result = instance.Query<Meltevio.PRIDANIA.Model.Client.local.KRCart>().LastOrDefault(x => x.RFIDTag == RFIDTag);
+            var result = instance.Query<Meltevio.PRIDANIA.Model.Client.local.KRCart>().OrderByDescending(x => x.Oid).FirstOrDefault(x => x.RFIDTag == RFIDTag);
             if (result != null)
             {
                 return result.DateLastTested;
