@@ -31,15 +31,15 @@ namespace Meltevio.KR.DbConnector
                     binding.CloseTimeout = new TimeSpan(0, 0, 25);
                     binding.SendTimeout = new TimeSpan(0, 0, 25);
 
-                    using Session instance = new DevExpress.Xpo.Session();
+                    using Session instance = new Session();
                     instance.ConnectionString = ConfigurationManager.AppSettings["ConnectionString"];
 
                     // The first run creates the settings row with watermark 0 so the first request
                     // asks for carts after Oid 0.
-                    var settings = instance.Query<Meltevio.PRIDANIA.Model.Client.local.LocalSettings>().FirstOrDefault();
+                    var settings = instance.Query<LocalSettings>().FirstOrDefault();
                     if (settings == null)
                     {
-                        settings = new Meltevio.PRIDANIA.Model.Client.local.LocalSettings(instance)
+                        settings = new LocalSettings(instance)
                         {
                             LastImportedCart = 0,
                             LastImportedDate = DateTime.Now
@@ -101,12 +101,12 @@ namespace Meltevio.KR.DbConnector
                     binding.CloseTimeout = new TimeSpan(0, 0, 25);
                     binding.SendTimeout = new TimeSpan(0, 0, 25);
 
-                    using Session instance = new DevExpress.Xpo.Session();
+                    using Session instance = new Session();
                     instance.ConnectionString = "XpoProvider=MSSqlServerCE;data source=C:\\Meltevio\\KR\\DB\\local.sdf;";
 
                     // At most 20 passage records go per request; a null or empty list skips the
                     // server call and just waits a minute.
-                    List<CartPassedDTO> list = Meltevio.PRIDANIA.Model.DBHelper.GetCartsPassedForSending(20, instance);
+                    List<CartPassedDTO> list = DBHelper.GetCartsPassedForSending(20, instance);
                     if (list != null)
                     {
                         if (list.Count > 0)
@@ -122,7 +122,7 @@ namespace Meltevio.KR.DbConnector
                                 // Rows are marked sent only after the server reports success; a
                                 // false result or an exception leaves them unsent for the next
                                 // pass, so the server can receive the same batch more than once.
-                                Meltevio.PRIDANIA.Model.DBHelper.MarkCartsPassedAsSent(list, instance);
+                                DBHelper.MarkCartsPassedAsSent(list, instance);
                             }
                         }
                     }
@@ -138,12 +138,12 @@ namespace Meltevio.KR.DbConnector
 
         public static DateTime? GetLastCheckedDate(string RFIDTag)
         {
-            using Session instance = new DevExpress.Xpo.Session();
+            using Session instance = new Session();
             instance.ConnectionString = "XpoProvider=MSSqlServerCE;data source=C:\\Meltevio\\KR\\DB\\local.sdf;";
 
             // Several local rows can share a tag, and the last match is taken as the newest test;
             // an unknown tag gives null rather than an error.
-            var result = instance.Query<Meltevio.PRIDANIA.Model.Client.local.KRCart>().OrderByDescending(x => x.Oid).FirstOrDefault(x => x.RFIDTag == RFIDTag);
+            var result = instance.Query<KRCart>().OrderByDescending(x => x.Oid).FirstOrDefault(x => x.RFIDTag == RFIDTag);
             if (result != null)
             {
                 return result.DateLastTested;
@@ -156,10 +156,10 @@ namespace Meltevio.KR.DbConnector
 
         public static void WriteCarPassedToLocalDB(string rfidTag, string gateName, string result)
         {
-            using Session instance = new DevExpress.Xpo.Session();
+            using Session instance = new Session();
             instance.ConnectionString = "XpoProvider=MSSqlServerCE;data source=C:\\Meltevio\\KR\\DB\\local.sdf;";
 
-            var cartPassed = new Meltevio.PRIDANIA.Model.Client.local.CartPassed(instance)
+            var cartPassed = new CartPassed(instance)
             {
                 RFIDTag = rfidTag,
                 DatePassed = DateTime.Now,
