@@ -63,10 +63,8 @@ namespace Meltevio.KR.DbConnector
                             KRCart cart = new KRCart(instance)
                             {
                                 DateLastTested = item.DateLastTested,
-                                FrameNumber = item.FrameNumber
-                                ,
-                                RFIDTag = item.RFIDTag
-                                ,
+                                FrameNumber = item.FrameNumber,
+                                RFIDTag = item.RFIDTag,
                                 CentralOid = item.Oid
                             };
                             cart.Save();
