@@ -16,7 +16,7 @@ namespace DevExpress.Xpo
         {
             var rows = new List<T>();
             var columns = Columns(typeof(T));
-            using (var connection = Open(typeof(T)))
+            using (var connection = Open(typeof(T), columns))
             using (var command = new SqliteCommand("SELECT * FROM " + typeof(T).Name + " ORDER BY Oid", connection))
             using (var reader = command.ExecuteReader())
             {
@@ -38,7 +38,7 @@ namespace DevExpress.Xpo
             Type type = item.GetType();
             var columns = Columns(type);
             string names = string.Join(",", columns.Select(property => property.Name));
-            using (var connection = Open(type))
+            using (var connection = Open(type, columns))
             using (var command = new SqliteCommand("INSERT OR REPLACE INTO " + type.Name + " (" + names + ") VALUES (@" + names.Replace(",", ",@") + "); SELECT last_insert_rowid()", connection))
             {
                 columns.ForEach(property => command.Parameters.AddWithValue("@" + property.Name, property.GetValue(item)));
@@ -53,12 +53,12 @@ namespace DevExpress.Xpo
             return type.GetProperties().Where(property => property.CanWrite).ToList();
         }
 
-        private SqliteConnection Open(Type type)
+        private SqliteConnection Open(Type type, List<PropertyInfo> columns)
         {
             var connection = new SqliteConnection("Data Source=" + new DbConnectionStringBuilder { ConnectionString = ConnectionString }["data source"]);
             connection.Open();
-            string columns = string.Join(",", Columns(type).Select(property => property.Name == "Oid" ? "Oid INTEGER PRIMARY KEY" : property.Name));
-            using (var command = new SqliteCommand("CREATE TABLE IF NOT EXISTS " + type.Name + " (" + columns + ")", connection))
+            string definitions = string.Join(",", columns.Select(property => property.Name == "Oid" ? "Oid INTEGER PRIMARY KEY" : property.Name));
+            using (var command = new SqliteCommand("CREATE TABLE IF NOT EXISTS " + type.Name + " (" + definitions + ")", connection))
             {
                 command.ExecuteNonQuery();
             }
